@@ -182,8 +182,7 @@ namespace ObviNo.Connectors45.Cisco
         }
 
         /// <summary>
-        /// Builds one Device record per zone usage entry for each device. status is only logged and
-        /// does not filter the devices.
+        /// Builds one Device record per zone usage entry for each device with the given status.
         /// </summary>
         public string XmlDocumentDevice(string cycleStartDate, string status = "ACTIVATED")
         {
@@ -201,7 +200,7 @@ namespace ObviNo.Connectors45.Cisco
 
             // Only devices modified since the cycle start are returned. A null result produces an
             // empty records element rather than an error.
-            List<Entities.Device> devices = this.SearchAllDevices(modifiedSince);
+            List<Entities.Device> devices = Devices.SearchAllDevicesAsync(modifiedSince, status).Result;
 
             if (devices != null)
             {
