@@ -201,7 +201,7 @@ namespace CiscoService
         {
             DateTime cycleStart = ParseDate(cycleStartDate).Date;
             JObject zones = new JObject();
-            foreach (JObject entry in CycleEntries(device).Where(e => ParseDate((string)e["cycleStartDate"]).Date == cycleStart))
+            foreach (JObject entry in CycleEntries(device).Where(e => CycleStart(e) == cycleStart))
             {
                 JObject usage = (JObject)entry.DeepClone();
                 usage.Remove("cycleStartDate");
@@ -225,8 +225,8 @@ namespace CiscoService
         private static JObject CycleToDateUsage(JObject data, JObject device)
         {
             List<JObject> entries = CycleEntries(device).ToList();
-            DateTime latest = entries.Select(e => ParseDate((string)e["cycleStartDate"]).Date).DefaultIfEmpty().Max();
-            List<JObject> current = entries.Where(e => ParseDate((string)e["cycleStartDate"]).Date == latest).ToList();
+            DateTime latest = entries.Select(CycleStart).DefaultIfEmpty().Max();
+            List<JObject> current = entries.Where(e => CycleStart(e) == latest).ToList();
             long dataUsage = current.Sum(e => (long?)e["dataUsage"] ?? 0);
             int smsUsage = current.Sum(e => ((int?)e["smsmtusage"] ?? 0) + ((int?)e["smsmousage"] ?? 0));
 
@@ -242,6 +242,11 @@ namespace CiscoService
         private static IEnumerable<JObject> CycleEntries(JObject device)
         {
             return device["usage"]?.OfType<JObject>() ?? Enumerable.Empty<JObject>();
+        }
+
+        private static DateTime CycleStart(JObject entry)
+        {
+            return ParseDate((string)entry["cycleStartDate"]).Date;
         }
 
         private static DateTimeOffset ParseDate(string date)
