@@ -72,6 +72,7 @@ namespace ObviNo.Connectors45.Cisco
                 if (response.StatusCode == (HttpStatusCode)429)
                 {
                     TraceWriter.Info($"Too many requests to [{requestUri}], waiting 1 second...");
+                    response.Dispose();
                     // Blocks the calling thread for the pause rather than awaiting a delay.
                     Thread.Sleep(1000);
                     continue;

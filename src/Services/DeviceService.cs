@@ -51,7 +51,7 @@ namespace ObviNo.Connectors45.Cisco.Services
 
             foreach(string status in Statuses)
             {
-                var devices = SearchAllDevicesAsync(modifiedSince, status).Result;
+                var devices = await SearchAllDevicesAsync(modifiedSince, status);
                 deviceList.AddRange(devices);
             }            
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
+using Realisable.JobDefinition;
 using Xunit;
 
 namespace ObviNo.Connectors45.Cisco.Tests
@@ -114,6 +115,11 @@ namespace ObviNo.Connectors45.Cisco.Tests
                 Assert.Throws<FormatException>(() => TestService.Initialise(service.System(), "Device", "01/12/2026"));
                 AggregateException error = Assert.Throws<AggregateException>(() => TestService.Initialise(service.System("wrong"), "Customer"));
                 Assert.Contains("401", Assert.IsType<HttpRequestException>(error.InnerException).Message);
+                // Disposing a reader whose Initialise failed leaves the failure as it was.
+                using (PullDataInterop reader = new PullDataInterop())
+                {
+                    Assert.Equal("Missing password", Assert.Throws<Exception>(() => reader.Initialise(new TransformDefinition(), false, service.System(""))).Message);
+                }
             }
         }
 
@@ -126,6 +132,7 @@ namespace ObviNo.Connectors45.Cisco.Tests
                 Assert.True(reader.MoveNext());
                 Assert.False(reader.MoveChild("Zone"));
                 Assert.Equal(0, reader.RecordCount);
+                Assert.False(reader.MoveNext());
                 Assert.True(reader.MoveParent());
                 Assert.Equal(3, reader.RecordCount);
                 Assert.True(reader.MoveNext());
@@ -144,7 +151,7 @@ namespace ObviNo.Connectors45.Cisco.Tests
         }
 
         [Fact]
-        public void DeviceSearchStopsAfterTwoPagesOfAStatus()
+        public void DeviceSearchOfEveryStatusStopsAfterTwoPagesAndFailsWithTheSearchError()
         {
             using (TestService service = new TestService(data => ((JArray)data["devices"]).Add(Enumerable.Range(1, 120).Select(i => new JObject(
                 new JProperty("iccid", "bulk" + i), new JProperty("status", "ACTIVATED"), new JProperty("dateModified", "2026-12-07T00:00:00+00:00"))))))
@@ -155,6 +162,12 @@ namespace ObviNo.Connectors45.Cisco.Tests
                 // 100 of the 123 ACTIVATED devices, then d2, the one DEACTIVATED device.
                 Assert.Equal(101, devices.Count);
                 Assert.Equal("d2", devices.Last().ICCID);
+            }
+            using (TestService service = new TestService())
+            using (Client client = new Client(service.System("wrong")))
+            {
+                AggregateException error = Assert.Throws<AggregateException>(() => client.SearchAllDevices(Helper.ConvertDate(TestService.CYCLE_START)));
+                Assert.StartsWith("Error searching devices: ", error.InnerException.Message);
             }
         }
     }
