@@ -71,8 +71,8 @@ namespace ObviNo.Connectors45.Cisco
         {
             ReaderPositionState currentState = _readerState.Peek();
             // CurrentPosition starts at -1, so the first call selects index 0. With 3 records it
-            // returns true three times, then false. The empty state has no records.
-            if (currentState.CurrentNodes != null && currentState.CurrentNodes.Count > currentState.CurrentPosition + 1)
+            // returns true three times, then false. RecordCount is 0 for the empty state.
+            if (RecordCount > currentState.CurrentPosition + 1)
             {
                 currentState.CurrentNode = currentState.CurrentNodes[++currentState.CurrentPosition];
                 return true;
