@@ -450,11 +450,11 @@ namespace ObviNo.Connectors45.Cisco
                         foreach (Entities.DeviceCycleUsageInZoneData deviceData in deviceUsage.DeviceCycleUsageInZones)
                         {
                             int mtSmsUsage = deviceData.SmsMTCount;
-                            int mtMoUsage = deviceData.SmsMOCount;
+                            int moSmsUsage = deviceData.SmsMOCount;
                             // Device details and the rate plan are fetched inside the zone loop. A
                             // device with SMS in three zones therefore makes three detail requests
                             // for the same ICCID.
-                            if (mtSmsUsage > 0 || mtMoUsage > 0)
+                            if (mtSmsUsage > 0 || moSmsUsage > 0)
                             {
                                 Entities.Device device = this.GetDeviceDetails(deviceBasic.ICCID);
                                 if (device != null)
@@ -484,7 +484,7 @@ namespace ObviNo.Connectors45.Cisco
                                             recordsElement.AppendChild(recordElement);
 
                                         }
-                                        if (mtMoUsage > 0)
+                                        if (moSmsUsage > 0)
                                         {
                                             var recordElement = xmlDocument.NewRecordElement();
                                             recordElement.AppendChild(xmlDocument.NewFieldValueElement("ICCID", deviceBasic.ICCID));
@@ -495,7 +495,7 @@ namespace ObviNo.Connectors45.Cisco
                                             recordElement.AppendChild(xmlDocument.NewFieldValueElement("Zone", deviceData.Zone));
                                             recordElement.AppendChild(xmlDocument.NewFieldValueElement("PlanType", ratePlan.Type));
                                             recordElement.AppendChild(xmlDocument.NewFieldValueElement("IncludedMode", ratePlan.SMSIncludedMode));
-                                            recordElement.AppendChild(xmlDocument.NewFieldValueElement("SMSVolume", mtMoUsage));
+                                            recordElement.AppendChild(xmlDocument.NewFieldValueElement("SMSVolume", moSmsUsage));
                                             recordElement.AppendChild(xmlDocument.NewFieldValueElement("SMSCharge", ratePlan.IsPooled ? "Pooled" : ""));
                                             recordElement.AppendChild(xmlDocument.NewFieldValueElement("IncludedSMS", ratePlan.IsPooled ? "Pooled" : ""));
                                             recordElement.AppendChild(xmlDocument.NewFieldValueElement("MessageType", "MO"));
