@@ -184,7 +184,7 @@ namespace ObviNo.Connectors45.Cisco
         /// <summary>
         /// Builds one Device record per zone usage entry for each device with the given status.
         /// </summary>
-        public string XmlDocumentDevice(string cycleStartDate, string status = "ACTIVATED")
+        public string XmlDocumentDevice(string cycleStartDate, string status = DeviceService.STATUS_ACTIVATED)
         {
             TraceWriter.Info($"XmlDocumentDeviceAsync({cycleStartDate}, {status})");
 
