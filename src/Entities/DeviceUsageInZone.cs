@@ -29,18 +29,16 @@ namespace ObviNo.Connectors45.Cisco.Entities
                 // was missing entirely.
                 if (DeviceCycleUsageInZonesValue.HasValues)
                 {
-                    JEnumerable<JToken> objects = DeviceCycleUsageInZonesValue.Children();
-                    foreach (JToken token in objects)
+                    foreach (JToken token in DeviceCycleUsageInZonesValue.Children())
                     {
                         // Every child is assumed to be a container; a plain value here becomes
                         // null and throws on the next line.
                         JContainer container = token as JContainer;
                         foreach (JToken dataToken in container.Children())
                         {
-                            foreach(JToken uses in dataToken.Children())
+                            foreach(JToken usageToken in dataToken.Children())
                             {
-                                DeviceCycleUsageInZoneData dcuz = uses.ToObject<DeviceCycleUsageInZoneData>();
-                                usages.Add(dcuz);
+                                usages.Add(usageToken.ToObject<DeviceCycleUsageInZoneData>());
                             }
                         }
 
