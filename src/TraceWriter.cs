@@ -54,7 +54,7 @@ namespace ObviNo.Connectors45.Cisco
             if (Trace)
             {
                 sourceFilePath = CleanFilePath(sourceFilePath);
-                string output = $"{Thread.CurrentThread.ManagedThreadId} ({sourceFilePath}) - {sourceLineNumber} - {memberName} - {message}";
+                string output = string.Format(MESSAGE_FORMAT, Thread.CurrentThread.ManagedThreadId, sourceFilePath, sourceLineNumber, memberName, message);
                 // Debug output is written only while a debugger is attached.
                 if (Debugger.IsAttached)
                 {
