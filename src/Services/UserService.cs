@@ -49,7 +49,7 @@ namespace ObviNo.Connectors45.Cisco.Services
         public async Task<GetAllUserDetailsResponse> GetUsersAsync(int pageNumber = 1, int pageSize = 50)
         {
             TraceWriter.Info($"GetUsersAsync({pageNumber}, {pageSize})");
-            var url = $"{USERS_ENDPOINT}" + $"?pageNumber={pageNumber}&pageSize={pageSize}";
+            var url = $"{USERS_ENDPOINT}?pageNumber={pageNumber}&pageSize={pageSize}";
 
             try
             {
