@@ -50,10 +50,9 @@ namespace Example
                 string[] fieldIds = metaExtender.PermittedImports.Where(i => i.Id == args[2])
                     .SelectMany(i => i.Records.Where(r => r.Id == args[2])).SelectMany(r => r.Fields).Select(f => f.Id).ToArray();
 
-                PullDataInterop reader = new PullDataInterop();
-                reader.Initialise(transformDefinition, false, system);
-                try
+                using (PullDataInterop reader = new PullDataInterop())
                 {
+                    reader.Initialise(transformDefinition, false, system);
                     Console.WriteLine("RecordCount: " + reader.RecordCount);
                     int number = 0;
                     while (reader.MoveNext())
@@ -65,10 +64,6 @@ namespace Example
                             Console.WriteLine($"  {fieldIds[i]} = {values[i]}");
                         }
                     }
-                }
-                finally
-                {
-                    reader.Dispose();
                 }
                 return 0;
             }
